@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using script_wizard;
 using Xunit;
+
+// Windows Forms under Mono runs on one thread: the test classes must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ScriptWizard.Tests
 {
@@ -12,13 +17,21 @@ namespace ScriptWizard.Tests
 	/// Drives the real Form1 as a click does: its private handlers are called by name, and the
 	/// modal dialogs they open are answered by a timer that clicks their buttons.
 	/// </summary>
-	public class FormTests : IDisposable
+	public abstract class FormDriver : IDisposable
 	{
 		protected readonly Form1 form = new Form1();
 		protected static readonly string D = ((char)0x255).ToString();
 		protected readonly List<string> shown = new List<string>();
 
-		public FormTests()
+		static FormDriver()
+		{
+			// The test host runs from the SDK's folder, so the program's own fallback beside its
+			// executable is not the build output. A per-user folder path that ends in a separator
+			// is used as it is: point it at the shadow folder that the build copies here.
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "shadow") + Path.DirectorySeparatorChar);
+		}
+
+		protected FormDriver()
 		{
 			Call("Form1_Load");
 		}
@@ -81,6 +94,69 @@ namespace ScriptWizard.Tests
 			return null;
 		}
 
+		/// <summary>Fills the Add/Delete tab with a field, its indicators and data; a null condition field leaves Use conditional off.</summary>
+		protected void AddDelete(string handler, string field, string data, string conField = null, int kind = 0, string arg = null)
+		{
+			Get<CheckBox>("ck_add_cond").Checked = conField != null;
+			Get<ComboBox>("cmd_add_field").Text = field;
+			Get<TextBox>("txt_add_ind").Text = data.Substring(0, 2);
+			Get<TextBox>("txt_add_data").Text = data.Substring(2);
+			if (conField != null)
+			{
+				Get<ComboBox>("cmd_add_field_con").Text = conField;
+				Get<ListBox>("txt_add_has").SelectedIndex = kind;
+				Get<TextBox>("txt_add_arg").Text = arg;
+			}
+			Call(handler);
+		}
+
+		/// <summary>Fills the Modify tab and clicks Apply; a null condition field leaves Use conditional off.</summary>
+		protected void Apply(string field, string find, string replace, bool addSubfield, string conField = null, int kind = 0, string arg = null)
+		{
+			Get<CheckBox>("ck_mod_cond").Checked = conField != null;
+			Get<ComboBox>("cmd_mod_field_1").Text = field.Substring(0, 3);
+			Get<TextBox>("txt_mod_subfield").Text = field.Substring(3);
+			Get<TextBox>("txt_mod_find_1").Text = find;
+			Get<TextBox>("txt_mod_replace").Text = replace;
+			Get<CheckBox>("ck_mod_subfield").Checked = addSubfield;
+			if (conField != null)
+			{
+				Get<ComboBox>("cmd_mod_field_con").Text = conField;
+				Get<ListBox>("lst_mod_cond").SelectedIndex = kind;
+				Get<TextBox>("txt_mod_find").Text = arg;
+			}
+			Call("lnk_apply_LinkClicked");
+		}
+
+		/// <summary>Saves through the Save dialog under a new temporary name and returns that name.</summary>
+		protected string Save(string extension)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+			Get<SaveFileDialog>("SD").FileName = path;
+			CallAnswering("cmdsave_Click", "Save", "OK");
+			Assert.Contains("Script file has been generated successfully.", shown.Last());
+			return path;
+		}
+
+		/// <summary>Runs a saved Perl script on the records (lines ending in \n) and returns its output with \n line ends.</summary>
+		protected static string RunPerl(string script, string records)
+		{
+			File.WriteAllText(script + ".mrk", records);
+			ProcessStartInfo start = new ProcessStartInfo("perl", "\"" + script + "\" \"" + script + ".mrk\" \"" + script + ".out\"");
+			start.UseShellExecute = false;
+			start.RedirectStandardError = true;
+			Process perl = Process.Start(start);
+			string errors = perl.StandardError.ReadToEnd();
+			perl.WaitForExit();
+			Assert.True(perl.ExitCode == 0, errors);
+			string output = File.ReadAllText(script + ".out");
+			Assert.DoesNotContain("\n", output.Replace("\r\n", ""));
+			return output.Replace("\r\n", "\n");
+		}
+	}
+
+	public class FormTests : FormDriver
+	{
 		[Fact]
 		public void StartShowsTabsPicturesAndFieldLists()
 		{
@@ -116,48 +192,14 @@ namespace ScriptWizard.Tests
 			}
 		}
 
-		/// <summary>Fills the Add/Delete tab; a null condition field leaves Use conditional off.</summary>
-		protected void AddDelete(string handler, string field, string data, string conField = null, int kind = 0, string arg = null)
-		{
-			Get<CheckBox>("ck_add_cond").Checked = conField != null;
-			Get<ComboBox>("cmd_add_field").Text = field;
-			Get<TextBox>("txt_add_ind").Text = "\\\\";
-			Get<TextBox>("txt_add_data").Text = data;
-			if (conField != null)
-			{
-				Get<ComboBox>("cmd_add_field_con").Text = conField;
-				Get<ListBox>("txt_add_has").SelectedIndex = kind;
-				Get<TextBox>("txt_add_arg").Text = arg;
-			}
-			Call(handler);
-		}
-
-		/// <summary>Fills the Modify tab and clicks Apply; a null condition field leaves Use conditional off.</summary>
-		protected void Apply(string field, string find, string replace, bool addSubfield, string conField = null, int kind = 0, string arg = null)
-		{
-			Get<CheckBox>("ck_mod_cond").Checked = conField != null;
-			Get<ComboBox>("cmd_mod_field_1").Text = field.Substring(0, 3);
-			Get<TextBox>("txt_mod_subfield").Text = field.Substring(3);
-			Get<TextBox>("txt_mod_find_1").Text = find;
-			Get<TextBox>("txt_mod_replace").Text = replace;
-			Get<CheckBox>("ck_mod_subfield").Checked = addSubfield;
-			if (conField != null)
-			{
-				Get<ComboBox>("cmd_mod_field_con").Text = conField;
-				Get<ListBox>("lst_mod_cond").SelectedIndex = kind;
-				Get<TextBox>("txt_mod_find").Text = arg;
-			}
-			Call("lnk_apply_LinkClicked");
-		}
-
 		[Fact]
 		public void AddAndDeleteFieldAppendEntriesAndAddClearsTheInputs()
 		{
-			AddDelete("lnk_add_LinkClicked", "500", "$aNote");
+			AddDelete("lnk_add_LinkClicked", "500", "\\\\$aNote");
 			Assert.Equal("", Get<ComboBox>("cmd_add_field").Text + Get<TextBox>("txt_add_ind").Text + Get<TextBox>("txt_add_data").Text);
-			AddDelete("lnk_add_LinkClicked", "590", "$aLocal", "245", 1, "^=245.*Perl");
-			AddDelete("lnk_delete_LinkClicked", "650", "$aOld");
-			AddDelete("lnk_delete_LinkClicked", "856", "", "856", 0, "old.example");
+			AddDelete("lnk_add_LinkClicked", "590", "\\\\$aLocal", "245", 1, "^=245.*Perl");
+			AddDelete("lnk_delete_LinkClicked", "650", "\\\\$aOld");
+			AddDelete("lnk_delete_LinkClicked", "856", "\\\\", "856", 0, "old.example");
 			Assert.Equal(new object[] {
 				"ADD" + D + D + "=500  \\\\$aNote",
 				"ADD" + D + "=245\t1\t^=245.*Perl" + D + "=590  \\\\$aLocal",

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ScriptWizard.Tests
+{
+	public class ScriptTests : FormDriver
+	{
+		static readonly string[] Options = { "ck_III_001", "ck_III_punc", "ck_III_949", "ck_III_9xx", "ck_III_sort" };
+
+		void FillBothTabsAndOptions()
+		{
+			AddDelete("lnk_add_LinkClicked", "500", "\\\\$aNote");
+			AddDelete("lnk_delete_LinkClicked", "856", "\\\\", "856", 0, "old.example");
+			Apply("245a", "old", "new", true, "650", 1, "Perl$");
+			foreach (string option in Options)
+				Get<CheckBox>(option).Checked = true;
+		}
+
+		[Theory]
+		[InlineData(".vbs", "vbscript_template.vbs", "'")]
+		[InlineData(".pl", "perl_template.pl", "#")]
+		public void SaveFillsTheTemplateAndWritesTheSettingsAsComments(string extension, string template, string comment)
+		{
+			FillBothTabsAndOptions();
+			string script = File.ReadAllText(Save(extension));
+			int at = 0;
+			foreach (string part in Regex.Split(File.ReadAllText(form.UserDataPath() + "configs/" + template), "<#[^#]+#>"))
+			{
+				at = script.IndexOf(part, at, StringComparison.Ordinal);
+				Assert.True(at > -1, part);
+			}
+			Assert.DoesNotContain("<#", script);
+			string[] lines = script.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+			foreach (object entry in Get<ListBox>("lst_add_param").Items)
+				Assert.Contains(comment + "ADD:" + entry, lines);
+			Assert.Contains(comment + "MOD:" + Get<ListBox>("lst_mod_param").Items[0], lines);
+			foreach (string setting in new[] { "III", "PUNCT", "949", "9xx", "SORT" })
+				Assert.Contains(comment + setting + ":true", lines);
+		}
+
+		[Fact]
+		public void SavedPerlScriptAddsAndDeletesFields()
+		{
+			AddDelete("lnk_add_LinkClicked", "600", "10$aSmith, John.");
+			AddDelete("lnk_delete_LinkClicked", "650", "  ");
+			string output = RunPerl(Save(".pl"),
+				"=LDR  00000nam  2200000 a 4500\n=245  10$aFirst\n=650  \\0$aTopic\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=245  10$aSecond\n");
+			Assert.Equal(
+				"=LDR  00000nam  2200000 a 4500\n=245  10$aFirst\n=600  10$aSmith, John.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=245  10$aSecond\n=600  10$aSmith, John.\n\n", output);
+		}
+
+		[Theory]
+		[InlineData(".vbs")]
+		[InlineData(".pl")]
+		public void OpenRestoresTheSavedSettings(string extension)
+		{
+			FillBothTabsAndOptions();
+			string script = Save(extension);
+			using (ScriptTests reopened = new ScriptTests())
+			{
+				reopened.Get<OpenFileDialog>("OD").FileName = script;
+				reopened.CallAnswering("cmd_Open_Click", "Open");
+				foreach (string list in new[] { "lst_add_param", "lst_mod_param" })
+					Assert.Equal(Get<ListBox>(list).Items.Cast<object>(), reopened.Get<ListBox>(list).Items.Cast<object>());
+				Assert.All(Options, option => Assert.True(reopened.Get<CheckBox>(option).Checked));
+			}
+		}
+
+		[Fact]
+		public void CancelledSaveWritesNoFile()
+		{
+			AddDelete("lnk_add_LinkClicked", "500", "\\\\$aNote");
+			string[] before = Directory.GetFiles(Application.StartupPath);
+			CallAnswering("cmdsave_Click", "Cancel");
+			Assert.Equal("", Get<SaveFileDialog>("SD").FileName);
+			Assert.Equal(before, Directory.GetFiles(Application.StartupPath));
+		}
+	}
+}

@@ -810,7 +810,7 @@ namespace script_wizard
 					// The condition part is field, tab, match kind, tab, argument. The match kind
 					// is the list's SelectedIndex: 0 for HAS, 1 for REGEX, -1 if nothing is
 					// selected.
-					sData="DEL" + sDelimiter + cmd_add_field_con.Text + "\t" + txt_add_has.SelectedIndex + 
+					sData="DEL" + sDelimiter + "=" + cmd_add_field_con.Text + "\t" + txt_add_has.SelectedIndex + 
 						"\t" + txt_add_arg.Text + sDelimiter + "=" + cmd_add_field.Text +
 						"  " + txt_add_ind.Text + txt_add_data.Text;
 					lst_add_param.Items.Add(sData);
@@ -1095,11 +1095,11 @@ namespace script_wizard
 									// add happens after the condition has been seen.
 									gVars = gVars + "my $bool_" + x.ToString() + "=-1;\r\n";
 
-									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String += '"+
-										StrArray[2] + "' . \"\\r\\n\";\r\n}\r\n"+
+									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String .= '"+
+										StrArray[2].Replace("\\", "\\\\") + "' . \"\\r\\n\";\r\n}\r\n"+
 										"$bool_" + x.ToString()+"=-1;\r\n";
 									gMod = gMod + "if (substr($str_Data,0,4) eq '" + subArray[0] + "') {\r\n"+
-										"if (index($str_Data, '" + subArray[2] + "')!=0) {\r\n$bool_"+ x.ToString() +
+										"if (index($str_Data, '" + subArray[2] + "')>-1) {\r\n$bool_"+ x.ToString() +
 										"=1;\r\n}\r\n}\r\n\r\n";
 
 								}
@@ -1110,26 +1110,26 @@ namespace script_wizard
 								{
 									gMod = gMod + "if (substr($str_Data,0, 4) eq '" + subArray[0] + 
 										"'){\r\n$str_Pattern = '" + subArray[2] + 
-										"';\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n"+
+										"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n"+
 										"#==========================================\r\n" +
 										"# If there is a match, we set a flag \r\n" +
 										"#==========================================\r\n"+
-										"if ($bool_match==1) {\r\n$str_Data='';\r\n}\r\n}\r\n";
+										"if ($bool_matches==1) {\r\n$str_Data='';\r\n}\r\n}\r\n";
 								}
 								else
 								{
 									gVars = gVars + "my $bool_" + x.ToString() + "=-1;\r\n";
 
-									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String += '"+
-										StrArray[2] + "' . \"\\r\\n\"\r\n}\r\n"+
+									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String .= '"+
+										StrArray[2].Replace("\\", "\\\\") + "' . \"\\r\\n\"\r\n}\r\n"+
 										"$bool_" + x.ToString()+"=-1;\r\n";
 									gMod = gMod + "if (substr($str_Data,0, 4) eq '" + subArray[0] + 
 										"'){\r\n$str_Pattern = '" + subArray[2] + 
-										"';\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n"+
+										"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n"+
 										"#==========================================\r\n" +
 										"# If there is a match, we set a flag \r\n" +
 										"#==========================================\r\n"+
-										"if ($bool_match==1) {\r\n$bool_" + x.ToString() +
+										"if ($bool_matches==1) {\r\n$bool_" + x.ToString() +
 										"=1;\r\n}\r\n}\r\n";
 								}
 							}
@@ -1181,7 +1181,7 @@ namespace script_wizard
 										"'==========================================\r\n" +
 										"' If there is a match, we set a flag \r\n" +
 										"'==========================================\r\n" +
-										"if bool_match=true then\r\n" +
+										"if bool_matches=true then\r\n" +
 										"str_Data=\"\"\r\n" +
 										"end if\r\n" +
 										"End if\r\n";
@@ -1208,7 +1208,7 @@ namespace script_wizard
 										"'==========================================\r\n" +
 										"' If there is a match, we set a flag \r\n" +
 										"'==========================================\r\n" +
-										"if bool_match=true then\r\n" +
+										"if bool_matches=true then\r\n" +
 										"bool_" + x.ToString() + "=true\r\n" +
 										"end if\r\n" +
 										"End if\r\n";
@@ -1228,7 +1228,7 @@ namespace script_wizard
 						case eScript.perl:
 							if (StrArray[0].ToUpper()=="ADD")
 							{
-								gAddDel = gAddDel + "$Marc_String .= '" + StrArray[2] +
+								gAddDel = gAddDel + "$Marc_String .= '" + StrArray[2].Replace("\\", "\\\\") +
 									"' . \"\\r\\n\";\r\n";
 							}
 							else

@@ -204,7 +204,7 @@ namespace ScriptWizard.Tests
 				"ADD" + D + D + "=500  \\\\$aNote",
 				"ADD" + D + "=245\t1\t^=245.*Perl" + D + "=590  \\\\$aLocal",
 				"DEL" + D + D + "=650  \\\\$aOld",
-				"DEL" + D + "856\t0\told.example" + D + "=856  \\\\" },
+				"DEL" + D + "=856\t0\told.example" + D + "=856  \\\\" },
 				Get<ListBox>("lst_add_param").Items.Cast<object>().ToArray());
 		}
 

@@ -55,6 +55,40 @@ namespace ScriptWizard.Tests
 				"=LDR  00000nam  2200000 a 4500\n=245  10$aSecond\n=600  10$aSmith, John.\n\n", output);
 		}
 
+		void AddAndDeletePlainlyAndUnderConditions()
+		{
+			AddDelete("lnk_add_LinkClicked", "500", "\\\\$aNote");
+			AddDelete("lnk_delete_LinkClicked", "650", "  ");
+			AddDelete("lnk_add_LinkClicked", "590", "\\\\$aHas", "245", 0, "Perl");
+			AddDelete("lnk_add_LinkClicked", "591", "\\\\$aRegex", "100", 1, "^=100.*Smith");
+			AddDelete("lnk_delete_LinkClicked", "856", "  ", "856", 0, "old.example");
+			AddDelete("lnk_delete_LinkClicked", "520", "  ", "520", 1, "[Ss]poiler");
+		}
+
+		[Fact]
+		public void SavedPerlScriptAddsAndDeletesUnderConditions()
+		{
+			AddAndDeletePlainlyAndUnderConditions();
+			string output = RunPerl(Save(".pl"),
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl$bguide.\n=520  \\\\$aSpoiler.\n=650  \\0$aTopic\n=856  40$uhttp://old.example/\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=520  \\\\$aSummary.\n=856  40$uhttp://new.example/\n");
+			Assert.Equal(
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl$bguide.\n=500  \\\\$aNote\n=590  \\\\$aHas\n=591  \\\\$aRegex\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=520  \\\\$aSummary.\n=856  40$uhttp://new.example/\n=500  \\\\$aNote\n\n", output);
+		}
+
+		[Fact]
+		public void SavedVBScriptTestsTheConditionsItSets()
+		{
+			AddAndDeletePlainlyAndUnderConditions();
+			string script = File.ReadAllText(Save(".vbs"));
+			Assert.Contains("If Left(str_Data,4)=\"=856\" then\r\nif instr(str_Data, \"old.example\")<>0 then\r\nstr_Data = \"\"", script);
+			Assert.Contains("If Left(str_Data, 4)=\"=520\" then", script);
+			Assert.Contains("bool_matches = True\r\nExit For\r\nNext \r\n", script);
+			Assert.DoesNotContain("bool_match=", script);
+			Assert.Equal(2, Regex.Matches(script, "if bool_matches=true then").Count);
+		}
+
 		[Theory]
 		[InlineData(".vbs")]
 		[InlineData(".pl")]

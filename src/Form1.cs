@@ -1310,12 +1310,13 @@ namespace script_wizard
 								//exists
 							{
 								gVars = gVars + "Dim bool_mod_" + x.ToString() + "\r\n";
-								// bool_mod_string_N holds the rebuilt field. The original is
-								// blanked during field processing and the rebuilt text is appended
-								// through gAddDel.
+								// bool_mod_string_N holds the rebuilt field and bool_mod_orig_N the
+								// original. The original is blanked during field processing; gAddDel
+								// appends the rebuilt text if the condition held, else the original.
 								gAddDel = gAddDel + "If bool_mod_" + x.ToString() + 
 									"=true then\r\n" + "Marc_String = Marc_String & bool_mod_string_"+
-									x.ToString() + " &  vbcrlf\r\n" + "end if\r\n";
+									x.ToString() + "\r\nelse\r\nMarc_String = Marc_String & bool_mod_orig_" + x.ToString() + "\r\nend if\r\n" +
+									"bool_mod_" + x.ToString() + "=false\r\nbool_mod_string_" + x.ToString() + "=\"\"\r\nbool_mod_orig_" + x.ToString() + "=\"\"\r\n";
 								gMod = gMod + "If Left(str_Data, 4)=\"" +
 									subArray[0] + "\" then\r\n" + 
 									"if Instr(str_Data, \"" + subArray[2] +
@@ -1334,8 +1335,9 @@ namespace script_wizard
 									"bool_mod_found = true\r\nEnd if\r\nNext\r\n"+
 									"tmp_string = join(tmp_array, \"$\")\r\n\r\n"+
 									"if bool_mod_found=true then\r\n"+
+									"bool_mod_orig_" + x.ToString() + "=bool_mod_orig_" + x.ToString() + " & str_Data & vbcrlf\r\n" +
 									"str_Data = \"\"\r\n" +
-									"bool_mod_string_" + x.ToString()+ "=tmp_string\r\nend if\r\n";
+									"bool_mod_string_" + x.ToString()+ "=bool_mod_string_" + x.ToString() + " & tmp_string & vbcrlf\r\nend if\r\n";
 								// ck_mod_subfield.Checked was concatenated as "True" or "False",
 								// hence the lower-cased comparison. When set, a subfield that was
 								// not found is appended to the field.
@@ -1344,8 +1346,9 @@ namespace script_wizard
 									gMod = gMod + "if bool_mod_found=false then\r\n"+
 										"tmp_string = tmp_string + \"$\" + str_subfield + \""+
 										subMod[2] + "\"\r\n" +
+										"bool_mod_orig_" + x.ToString() + "=bool_mod_orig_" + x.ToString() + " & str_Data & vbcrlf\r\n" +
 										"str_Data = \"\"\r\n" +
-										"bool_mod_string_" + x.ToString()+ "=tmp_string\r\nend if\r\n";
+										"bool_mod_string_" + x.ToString()+ "=bool_mod_string_" + x.ToString() + " & tmp_string & vbcrlf\r\nend if\r\n";
 								}
 								gMod = gMod + "'Marked'\r\nend if\r\n";
 							}
@@ -1354,7 +1357,8 @@ namespace script_wizard
 								gVars = gVars + "Dim bool_mod_" + x.ToString() + "\r\n";
 								gAddDel = gAddDel + "If bool_mod_" + x.ToString() + 
 									"=true then\r\n" + "Marc_String = Marc_String & bool_mod_string_"+
-									x.ToString() + " &  vbcrlf\r\n" + "end if\r\n";
+									x.ToString() + "\r\nelse\r\nMarc_String = Marc_String & bool_mod_orig_" + x.ToString() + "\r\nend if\r\n" +
+									"bool_mod_" + x.ToString() + "=false\r\nbool_mod_string_" + x.ToString() + "=\"\"\r\nbool_mod_orig_" + x.ToString() + "=\"\"\r\n";
 								gMod = gMod + "If Left(str_Data, 4)=\"" +
 									subArray[0] + "\" then\r\n" +
 									"str_Pattern = \"" + subArray[2] + "\"\r\n" +
@@ -1369,14 +1373,14 @@ namespace script_wizard
 									"'==========================================\r\n" +
 									"' If there is a match, we set a flag \r\n" +
 									"'==========================================\r\n" +
-									"if bool_match=true then\r\n" +
+									"if bool_matches=true then\r\n" +
 									"bool_mod_" + x.ToString() + "=true\r\n" +
 									"end if\r\n" +
 									"end if\r\n\r\n'===========================================\r\n' Modify subfields with " +
 									subMod[0] + "\r\n'===========================================\r\n\r\n"+
 									"str_subfield = Mid(\"" + subMod[0] + "\",5,1)\r\n"+
 									"bool_mod_found = false \r\n"+
-									"if left(str_Data, 4) = \"" + subMod[0].Substring(1,3) + "\" then\r\n" +
+									"if left(str_Data, 4) = \"" + subMod[0].Substring(0,4) + "\" then\r\n" +
 									"tmp_array = split(str_Data, \"$\")\r\n"+
 									"for x = 0 to Ubound(tmp_array)\r\n"+
 									"if Left(tmp_array(x), 1) = str_subfield then\r\n" +
@@ -1386,15 +1390,17 @@ namespace script_wizard
 									"bool_mod_found = true\r\nEnd if\r\nNext\r\n"+
 									"tmp_string = join(tmp_array, \"$\")\r\n\r\n"+
 									"if bool_mod_found=true then\r\n"+
+									"bool_mod_orig_" + x.ToString() + "=bool_mod_orig_" + x.ToString() + " & str_Data & vbcrlf\r\n" +
 									"str_Data = \"\"\r\n" +
-									"bool_mod_string_" + x.ToString()+ "=tmp_string\r\nend if\r\n";
+									"bool_mod_string_" + x.ToString()+ "=bool_mod_string_" + x.ToString() + " & tmp_string & vbcrlf\r\nend if\r\n";
 								if (sOverwrite.ToLower()=="true")
 								{
 									gMod = gMod + "if bool_mod_found=false then\r\n"+
 										"tmp_string = tmp_string + \"$\" + str_subfield + \""+
 										subMod[2] + "\"\r\n" +
+										"bool_mod_orig_" + x.ToString() + "=bool_mod_orig_" + x.ToString() + " & str_Data & vbcrlf\r\n" +
 										"str_Data = \"\"\r\n" +
-										"bool_mod_string_" + x.ToString()+ "=tmp_string\r\nend if\r\n";
+										"bool_mod_string_" + x.ToString()+ "=bool_mod_string_" + x.ToString() + " & tmp_string & vbcrlf\r\nend if\r\n";
 								}
 								gMod = gMod + "'Marked'\r\nend if\r\n";
 							}
@@ -1440,14 +1446,20 @@ namespace script_wizard
 						{
 							subArray=StrArray[1].Split("\t".ToCharArray());
 							subMod=StrArray[2].Split("\t".ToCharArray());
+							sOverwrite=StrArray[3];
+							if (subArray[0].StartsWith("=")==false)
+							{
+								subArray[0]="=" + subArray[0];
+							}
 							if (subArray[1]=="0")
 								//the next few lines is used when no comparative
 								//exists
 							{
 								gVars = gVars + "my $bool_mod_" + x.ToString() + "=-1;\r\n";
 								gAddDel = gAddDel + "if ($bool_mod_" + x.ToString() + 
-									"==1) { \r\n" + "$Marc_String += $bool_mod_string_"+
-									x.ToString() + " . \"\\r\\n\";\r\n}\r\n";
+									"==1) { \r\n" + "$Marc_String .= $bool_mod_string_"+
+									x.ToString() + ";\r\n} else {\r\n$Marc_String .= $bool_mod_orig_" + x.ToString() + ";\r\n}\r\n" +
+									"$bool_mod_" + x.ToString() + "=-1;\r\n$bool_mod_string_" + x.ToString() + "='';\r\n$bool_mod_orig_" + x.ToString() + "='';\r\n";
 								// Perl substr is 0-based, so substr('=245a', 4, 1) yields "a", the
 								// same code Mid(..., 5, 1) yields in VBScript.
 								gMod = gMod + "if (substr($str_Data,0, 4) eq '" +
@@ -1460,67 +1472,88 @@ namespace script_wizard
 									subMod[0] +"\r\n#===========================================\r\n\r\n"+
 									"$str_subfield = substr('" + subMod[0] + "',4,1);\r\n" +
 									"$bool_mod_found = -1; \r\n"+
-									"if (substr($str_Data,0, 4) eq '" + subMod[0].Substring(1,3) + "') {\r\n" +
+									"if (substr($str_Data,0, 4) eq '" + subMod[0].Substring(0,4) + "') {\r\n" +
 									"@tmp_array = split('\\$', $str_Data);\r\n" +
-									"for (my $x = 0; $x < $#tmp_array; $x++) {\r\n"+
+									"for (my $x = 0; $x <= $#tmp_array; $x++) {\r\n"+
 									"if (substr($tmp_array[$x], 0,1) eq $str_subfield) {\r\n" +
 									"if (index($tmp_array[$x], '" + subMod[1] +"')>-1) {\r\n"+
 									"$tmp_array[$x] =~ s/" + subMod[1] 	+ "/" +
 									subMod[2] + "/g;\r\n}\r\n\r\n" +
 									"$bool_mod_found = 1;\r\n}\r\n}\r\n" +
 									"$tmp_string = join('$', @tmp_array);\r\n\r\n" +
-									"if ($bool_mod_found==1) {\r\n$str_Data = '';\r\n"+
-									"$bool_mod_string_" + x.ToString()+ "=" +
-									"tmp_string;\r\n}\r\n#Marked'\r\n}\r\n";
+									"if ($bool_mod_found==1) {\r\n$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n$str_Data = '';\r\n"+
+									"$bool_mod_string_" + x.ToString()+ " .= " +
+									"$tmp_string . \"\\r\\n\";\r\n}\r\n";
+								if (sOverwrite.ToLower()=="true")
+								{
+									gMod = gMod + "if ($bool_mod_found==-1) {\r\n"+
+										"$tmp_string = $tmp_string . '$' . $str_subfield . '"+
+										subMod[2] + "';\r\n" +
+										"$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n" +
+										"$str_Data = '';\r\n" +
+										"$bool_mod_string_" + x.ToString()+ " .= $tmp_string . \"\\r\\n\";\r\n}\r\n";
+								}
+								gMod = gMod + "#Marked'\r\n}\r\n";
 							}
 							else
 							{
-								gVars = gVars + "my $bool_mod_" + x.ToString() + "=1;\r\n";
-								gAddDel = gAddDel + "If ($bool_mod_" + x.ToString() + 
-									"==1) {\r\n" + "$Marc_String += $bool_mod_string_"+
-									x.ToString() + " . \"\\r\\n\";\r\n}\r\n";
+								gVars = gVars + "my $bool_mod_" + x.ToString() + "=-1;\r\n";
+								gAddDel = gAddDel + "if ($bool_mod_" + x.ToString() + 
+									"==1) {\r\n" + "$Marc_String .= $bool_mod_string_"+
+									x.ToString() + ";\r\n} else {\r\n$Marc_String .= $bool_mod_orig_" + x.ToString() + ";\r\n}\r\n" +
+									"$bool_mod_" + x.ToString() + "=-1;\r\n$bool_mod_string_" + x.ToString() + "='';\r\n$bool_mod_orig_" + x.ToString() + "='';\r\n";
 								gMod = gMod + "if (substr($str_Data,0, 4) eq '" +
 									subArray[0] + "'){\r\n" +
 									"$str_Pattern = '" + subArray[2] +
-									"';\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n" +
+									"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n" +
 									"#==========================================\r\n" +
 									"# If there is a match, we set a flag \r\n" +
 									"#==========================================\r\n" +
-									"if ($bool_match==1) {\r\n$bool_mod_" + x.ToString() +
+									"if ($bool_matches==1) {\r\n$bool_mod_" + x.ToString() +
 									"=1;\r\n}\r\n}\r\n\r\n" + 
 									"#===========================================\r\n" +
 									"# Modify subfields with " +
 									subMod[0] +"\r\n#===========================================\r\n\r\n"+
 									"$str_subfield = substr('" + subMod[0] + "',4,1);\r\n" +
 									"$bool_mod_found = -1; \r\n"+
-									"if (substr($str_Data, 0,4) eq '" + subMod[0].Substring(1,3) + "') { \r\n" +
+									"if (substr($str_Data, 0,4) eq '" + subMod[0].Substring(0,4) + "') { \r\n" +
 									"@tmp_array = split('\\$', $str_Data);\r\n" +
-									"for(my $x = 0; $x < $#tmp_array; $x++) { \r\n" +
+									"for(my $x = 0; $x <= $#tmp_array; $x++) { \r\n" +
 									"if (substr($tmp_array[$x], 0,1) eq $str_subfield) {\r\n" +
 									"if (index($tmp_array[$x], '" + subMod[1] +"')>-1) {\r\n"+
-									"$tmp_array[$x] = s/" + subMod[1] 	+ "/" +
+									"$tmp_array[$x] =~ s/" + subMod[1] 	+ "/" +
 									subMod[2] + "/g;\r\n}\r\n\r\n" +
 									"$bool_mod_found = 1;\r\n}\r\n}\r\n" +
 									"$tmp_string = join('$', @tmp_array);\r\n\r\n" +
-									"if ($bool_mod_found==1) {\r\n$str_Data = '';\r\n" +
-									"$bool_mod_string_" + x.ToString()+ "=$tmp_string;\r\n}\r\n" +
-									"#Marked'\r\n}\r\n";
+									"if ($bool_mod_found==1) {\r\n$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n$str_Data = '';\r\n" +
+									"$bool_mod_string_" + x.ToString()+ " .= $tmp_string . \"\\r\\n\";\r\n}\r\n";
+								if (sOverwrite.ToLower()=="true")
+								{
+									gMod = gMod + "if ($bool_mod_found==-1) {\r\n"+
+										"$tmp_string = $tmp_string . '$' . $str_subfield . '"+
+										subMod[2] + "';\r\n" +
+										"$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n" +
+										"$str_Data = '';\r\n" +
+										"$bool_mod_string_" + x.ToString()+ " .= $tmp_string . \"\\r\\n\";\r\n}\r\n";
+								}
+								gMod = gMod + "#Marked'\r\n}\r\n";
 
 							}
 						}
 						else
 						{
 							subMod=StrArray[2].Split("\t".ToCharArray());
+							sOverwrite=StrArray[3];
 							// substr with offset 0 and length 4 yields "=245" from "=245a".
 							gMod = gMod + "$str_subfield = substr('" + subMod[0] + "',4,1);\r\n" +
 								"$bool_mod_found = -1; \r\n"+
 								"if (substr($str_Data,0, 4) eq '" + subMod[0].Substring(0,4) + "') {\r\n" +
 								"@tmp_array = split('\\$', $str_Data);\r\n" +
-								"for (my $x = 0; $x < $#tmp_array; $x++ ) {\r\n"+
+								"for (my $x = 0; $x <= $#tmp_array; $x++ ) {\r\n"+
 								"if (substr($tmp_array[$x],0, 1) eq $str_subfield) {\r\n";
 							if (subMod[1].Trim().Length > 0 )
 							{
-								gMod = gMod + "if (index($tmp_array[$x], '"+ subMod[1]+"')>-1) {\r\n$tmp_array[$x] = s/" + subMod[1] 	+ "/" +
+								gMod = gMod + "if (index($tmp_array[$x], '"+ subMod[1]+"')>-1) {\r\n$tmp_array[$x] =~ s/" + subMod[1] 	+ "/" +
 									subMod[2] + "/g;\r\n}\r\n";
 							}
 							else
@@ -1529,7 +1562,15 @@ namespace script_wizard
 									"';\r\n";
 							}
 							gMod += "$bool_mod_found = 1;\r\n}\r\n}\r\n$tmp_string = join('$', "+
-								"@tmp_array);\r\n$str_Data = $tmp_string; \r\n}\r\n";
+								"@tmp_array);\r\n";
+							if (sOverwrite.ToLower()=="true")
+							{
+								gMod = gMod + "if ($bool_mod_found==-1) {\r\n"+
+									"$tmp_string = $tmp_string . '$' . $str_subfield . '"+
+									subMod[2] + "';\r\n" +
+									"}\r\n";
+							}
+							gMod = gMod + "$str_Data = $tmp_string; \r\n}\r\n";
 						}
 						break;
 					default:

@@ -89,6 +89,45 @@ namespace ScriptWizard.Tests
 			Assert.Equal(2, Regex.Matches(script, "if bool_matches=true then").Count);
 		}
 
+		void ApplyPlainlyAndUnderConditions()
+		{
+			Apply("260b", "Pub", "Press", false);
+			Apply("500a", "Draft", "Final", true, "245", 0, "Perl");
+			Apply("300a", "pages", "leaves", false, "100", 1, "Smith");
+		}
+
+		[Fact]
+		public void SavedPerlScriptModifiesFieldsUnderConditions()
+		{
+			ApplyPlainlyAndUnderConditions();
+			string output = RunPerl(Save(".pl"),
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl guide.\n=260  \\\\$aBoston :$bPub Co.\n=300  \\\\$a200 pages.\n=500  \\\\$aDraft copy.\n=500  \\\\$aSecond Draft.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=260  \\\\$aParis :$bPub Co.\n=300  \\\\$a90 pages.\n=500  \\\\$aDraft copy.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Cy.\n=245  10$aPerl again.\n=500  \\\\$5DLC\n");
+			Assert.Equal(
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl guide.\n=260  \\\\$aBoston :$bPress Co.\n=500  \\\\$aFinal copy.\n=500  \\\\$aSecond Final.\n=300  \\\\$a200 leaves.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=260  \\\\$aParis :$bPress Co.\n=500  \\\\$aDraft copy.\n=300  \\\\$a90 pages.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Cy.\n=245  10$aPerl again.\n=500  \\\\$5DLC$aFinal\n\n", output);
+		}
+
+		[Fact]
+		public void SavedVBScriptKeepsTheOriginalFieldAndResetsItsFlags()
+		{
+			ApplyPlainlyAndUnderConditions();
+			string script = File.ReadAllText(Save(".vbs"));
+			Assert.Contains("if left(str_Data, 4) = \"=300\" then", script);
+			Assert.Contains("if bool_matches=true then\r\nbool_mod_2=true", script);
+			Assert.DoesNotContain("bool_match=", script);
+			foreach (string n in new[] { "1", "2" })
+			{
+				Assert.Contains(("if bool_mod_found=true then\r\nbool_mod_orig_1=bool_mod_orig_1 & str_Data & vbcrlf\r\nstr_Data = \"\"\r\n" +
+					"bool_mod_string_1=bool_mod_string_1 & tmp_string & vbcrlf\r\nend if").Replace("_1", "_" + n), script);
+				Assert.Contains(("If bool_mod_1=true then\r\nMarc_String = Marc_String & bool_mod_string_1\r\nelse\r\n" +
+					"Marc_String = Marc_String & bool_mod_orig_1\r\nend if\r\nbool_mod_1=false\r\nbool_mod_string_1=\"\"\r\nbool_mod_orig_1=\"\"").Replace("_1", "_" + n), script);
+			}
+			Assert.Contains("bool_mod_orig_1=bool_mod_orig_1 & str_Data & vbcrlf\r\nstr_Data = \"\"\r\nbool_mod_string_1=bool_mod_string_1 & tmp_string & vbcrlf\r\nend if\r\n'Marked'", script);
+		}
+
 		[Theory]
 		[InlineData(".vbs")]
 		[InlineData(".pl")]

@@ -1636,7 +1636,7 @@ namespace script_wizard
 						// through gAddDel after field processing, and only when it holds text.
 						gVars= gVars + "Dim str_949\r\n";
 						gAddDel = gAddDel + "if len(trim(str_949))<>0 then\r\n"+
-							"Marc_String = Marc_String & str_949 & vbcrlf \r\nend if\r\n";
+							"Marc_String = Marc_String & str_949 & vbcrlf \r\nend if\r\nstr_949 = \"\"\r\n";
 
 						gMod = gMod +"'==========================================================\r\n" +
 							"' When exporting records for modification in III, the \r\n" +
@@ -1660,7 +1660,7 @@ namespace script_wizard
 							"str_949 = str_949 & \"bn=\" & tmp_location & \";ov=.\" & tmp_string & \";\"\r\n"+
 							"end if\r\nelse\r\nif Len(trim(str_949))=0 then\r\n"+
 							"str_949 = \"=949  \\\\$a*recs=b;ov=.\" & tmp_string & \";\"\r\n"+
-							"else\r\nstr_949 = str_949 & \"ov.\" & tmp_string & \";\"\r\n"+
+							"else\r\nstr_949 = str_949 & \"ov=.\" & tmp_string & \";\"\r\n"+
 							"end if\r\nend if\r\n"+
 							"end if\r\n"+
 							"if Left(str_Data, 4) = \"=998\" then\r\n"+
@@ -1722,31 +1722,31 @@ namespace script_wizard
 							"#==================================================\r\n\r\n" +
 							"if (substr($str_Data,0, 4) eq \"=246\") {\r\n" +
 							"$str_Data=&rtrim($str_Data);\r\n}\r\n\r\n" +
-							"if substr($str_Data,0, 4) eq \"=310\") {\r\n" +
+							"if (substr($str_Data,0, 4) eq \"=310\") {\r\n" +
 							"$str_Data=&rtrim($str_Data);\r\n}" +
 							"\r\n\r\n" +
-							"if substr($str_Data, 0, 4) eq \"=321\") { \r\n" +
+							"if (substr($str_Data, 0, 4) eq \"=321\") { \r\n" +
 							"$str_Data=&rtrim($str_Data);\r\n}" +
 							"\r\n\r\n" +
-							"if substr($str_Data, 0, 4) eq \"=440\") { \r\n" +
+							"if (substr($str_Data, 0, 4) eq \"=440\") { \r\n" +
 							"$str_Data=&rtrim($str_Data);\r\n}" +
 							"\r\n\r\n" +
-							"if substr($str_Data,0, 3) eq \"=76\" | " +
+							"if (substr($str_Data,0, 3) eq \"=76\" | " +
 							"substr($str_Data, 0, 3) eq  \"=77\" | " +
 							" substr($str_Data,0, 3) eq  \"=78\") {\r\n" +
 							"$str_Data=&rtrim($str_Data);\r\n} \r\n\r\n" +
 							"if (substr($str_Data,0, 4) eq \"=856\") { \r\n" +
 							"@tmp_array=split('\\$', $str_Data);\r\n"+
-							"for (my $x=0; $x < $#tmp_array; $x++) {\r\n" +
-							"if (substr($tmp_array[$x],0,1)=\"u\") { \r\n"+
-							"$tmp_array[$x]=&rtrim($tmp_array[$x]);\r\n}\r\n}\r\n}\r\n" +
+							"for (my $x=0; $x <= $#tmp_array; $x++) {\r\n" +
+							"if (substr($tmp_array[$x],0,1) eq \"u\") { \r\n"+
+							"$tmp_array[$x]=&rtrim($tmp_array[$x]);\r\n}\r\n}\r\n" +
 							"$tmp_string=join('$', @tmp_array);\r\n$str_Data = $tmp_string;\r\n}\r\n\r\n" + gMod;
 					}
 					if (ck_III_949.Checked==true)
 					{
 						gVars= gVars + "my $str_949='';\r\n";
 						gAddDel = gAddDel + "if (length(&trim($str_949))!=0) { \r\n" +
-							"$Marc_String += $str_949 . \"\\r\\n\";\r\n}\r\n";
+							"$Marc_String .= $str_949 . \"\\r\\n\";\r\n}\r\n$str_949 = '';\r\n";
 						gMod = gMod + "#==========================================================\r\n" +
 							"# When exporting records for modification in III, the \r\n" +
 							"# bibliographic number is exported in the 907 field.  \r\n" +
@@ -1762,22 +1762,22 @@ namespace script_wizard
 							" '$a.b') + length('$a.'), 9);\r\n"+
 							"for (my $x=0; $x<=$#tmp_array; $x++) {\r\n" +
 							"if (substr($tmp_array[$x],0, 1) eq 'b') { \r\n" +
-							"$tmp_location=substr($tmp_array[$x],0, 2);\r\n" +
+							"$tmp_location=substr($tmp_array[$x], 1);\r\n" +
 							"$tmp_location=&trim($tmp_location);\r\n" +
-							"break;\r\n}\r\n}\r\n" +
+							"last;\r\n}\r\n}\r\n" +
 							"#================================================\r\n"+
 							"#The reason why we test for the multi location is that it is not\r\n"+
 							"#a valid location, at least in the Northfield load tables.\r\n"+
 							"#================================================\r\n"+
 							"if ($tmp_location ne \"multi\") {\r\n"+
-							"if (length(&trim($str_949))==0) {\r\n$str_949 = '=949  \\\\$a*recs=b;bn=' " +
+							"if (length(&trim($str_949))==0) {\r\n$str_949 = '=949  \\\\\\\\$a*recs=b;bn=' " +
 							". $tmp_location . ';ov=.' . $tmp_string . ';';\r\n"+
-							"} else {\r\n$str_949 = $str_949 & \"bn=\" . $tmp_location . \";ov=.\" . $tmp_string . " +
-							"\";\";\r\n}\r\n} else {\r\nif (length(&trim($str_949))!=0) { \r\n"+
-							"$str_949 = '=949  \\\\$a*recs=b;ov=.' . " +
+							"} else {\r\n$str_949 = $str_949 . \"bn=\" . $tmp_location . \";ov=.\" . $tmp_string . " +
+							"\";\";\r\n}\r\n} else {\r\nif (length(&trim($str_949))==0) { \r\n"+
+							"$str_949 = '=949  \\\\\\\\$a*recs=b;ov=.' . " +
 							"$tmp_string . ';';\r\n" +
-							"} else {\r\n$str_949 = $str_949 & " +
-							"\"ov.\" . $tmp_string . \";\";\r\n}\r\n}\r\n"+
+							"} else {\r\n$str_949 = $str_949 . " +
+							"\"ov=.\" . $tmp_string . \";\";\r\n}\r\n}\r\n"+
 							"}\r\nif (substr($str_Data,0, 4) eq \"=998\") {\r\n" +
 							"#==================================\r\n"+
 							"#We need to split the field, and then capture the\r\n"+
@@ -1789,10 +1789,14 @@ namespace script_wizard
 							"#we must set up the data.\r\n"+
 							"#===================================\r\n" +
 							"$tmp_string='';\r\n@tmp_array=split('\\$', $str_Data);\r\n"+
-							"$tmp_string = '  -  -  ';\r\n"+
-							"if (length(&trim($str_949))==0) &&  length($tmp_string)==8) { \r\n"+
-							"$str_949 = '=949  \\\\$a*recs=b;ct=' . $tmp_string . ';';\r\n"+
-							"} else if (length($tmp_string) == 8) { \r\n$str_949 = $str_949 & \"ct=\" . $tmp_string . \";\";"+
+							"for (my $x=0; $x<=$#tmp_array; $x++) {\r\n" +
+							"if (substr($tmp_array[$x],0, 1) eq 'c') {\r\n$tmp_string=&trim(substr($tmp_array[$x], 1));\r\n" +
+							"if (length($tmp_string) == 6) {\r\n" +
+							"$tmp_string = substr($tmp_string, 2, 2) . '-' . substr($tmp_string, 4, 2) . '-' . substr($tmp_string, 0, 2);\r\n" +
+							"} elsif (length($tmp_string) == 0) {\r\n$tmp_string = '  -  -  ';\r\n}\r\nlast;\r\n}\r\n}\r\n" +
+							"if (length(&trim($str_949))==0 &&  length($tmp_string)==8) { \r\n"+
+							"$str_949 = '=949  \\\\\\\\$a*recs=b;ct=' . $tmp_string . ';';\r\n"+
+							"} elsif (length($tmp_string) == 8) { \r\n$str_949 = $str_949 . \"ct=\" . $tmp_string . \";\";"+
 							"\r\n}\r\n}\r\n";
 					}
 					if (ck_III_9xx.Checked)
@@ -1801,9 +1805,10 @@ namespace script_wizard
 					}
 					if (ck_III_sort.Checked==true)
 					{
-						gAddDel = gAddDel + "@tmp_array = split(\"\r\n\", $Marc_String);\r\n"+
-							"@out = sort @tmp_array;\r\n" +
-							"$Marc_String = join(\"\r\n\", @out);\r\n";
+						gAddDel = gAddDel + "@tmp_array = split(\"\\r\\n\", $Marc_String);\r\n"+
+							"@tmp_keys = map { substr($_, 1, 3) eq 'LDR' ? '' : substr($_, 1, 3) } @tmp_array;\r\n" +
+							"@out = @tmp_array[sort { $tmp_keys[$a] cmp $tmp_keys[$b] || $a <=> $b } 0..$#tmp_array];\r\n" +
+							"$Marc_String = join(\"\\r\\n\", @out);\r\n";
 					}
 					break;
 				default:

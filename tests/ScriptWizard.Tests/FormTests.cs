@@ -150,7 +150,7 @@ namespace ScriptWizard.Tests
 			perl.WaitForExit();
 			Assert.True(perl.ExitCode == 0, errors);
 			string output = File.ReadAllText(script + ".out");
-			Assert.DoesNotContain("\n", output.Replace("\r\n", ""));
+			Assert.DoesNotMatch("[\r\n]", output.Replace("\r\n", ""));
 			return output.Replace("\r\n", "\n");
 		}
 	}

@@ -128,6 +128,33 @@ namespace ScriptWizard.Tests
 			Assert.Contains("bool_mod_orig_1=bool_mod_orig_1 & str_Data & vbcrlf\r\nstr_Data = \"\"\r\nbool_mod_string_1=bool_mod_string_1 & tmp_string & vbcrlf\r\nend if\r\n'Marked'", script);
 		}
 
+		[Fact]
+		public void SavedPerlScriptAppliesTheAdditionalOptions()
+		{
+			foreach (string option in Options)
+				Get<CheckBox>(option).Checked = true;
+			string output = RunPerl(Save(".pl"),
+				"=LDR  00000nas  2200000 a 4500\n=001  12345678\n=500  \\\\$aZeta note.\n=245  10$aSerial title.\n=500  \\\\$aAlpha note.\n" +
+				"=246  1\\$aOther title.\n=310  \\\\$aMonthly.\n=321  \\\\$aWeekly. \n=907  \\\\$a.b12345678$bmain\n=998  \\\\$bmain$c120315\n=945  \\\\$aItem\n\n" +
+				"=LDR  00000nas  2200000 a 4500\n=001  ocm87654321\n=245  10$aAnother.\n=440  \\0$aSeries.\n=776  08$tPrint.\n" +
+				"=856  40$zLink.$uhttp://x.example/.\n=998  \\\\$c\n=907  \\\\$a.b87654321$bmulti\n");
+			Assert.Equal(
+				"=LDR  00000nas  2200000 a 4500\n=001  ocm12345678\n=245  10$aSerial title.\n=246  1\\$aOther title\n=310  \\\\$aMonthly\n=321  \\\\$aWeekly\n" +
+				"=500  \\\\$aZeta note.\n=500  \\\\$aAlpha note.\n=949  \\\\$a*recs=b;bn=main;ov=.b12345678;ct=03-15-12;\n\n" +
+				"=LDR  00000nas  2200000 a 4500\n=001  ocm87654321\n=245  10$aAnother.\n=440  \\0$aSeries\n=776  08$tPrint\n" +
+				"=856  40$zLink.$uhttp://x.example/\n=949  \\\\$a*recs=b;ct=  -  -  ;ov=.b87654321;\n\n", output);
+		}
+
+		[Fact]
+		public void SavedVBScriptClearsThe949AtTheRecordsEnd()
+		{
+			Get<CheckBox>("ck_III_949").Checked = true;
+			string script = File.ReadAllText(Save(".vbs"));
+			Assert.Contains("Marc_String = Marc_String & str_949 & vbcrlf \r\nend if\r\nstr_949 = \"\"\r\n", script);
+			Assert.Contains("else\r\nstr_949 = str_949 & \"ov=.\" & tmp_string & \";\"\r\n", script);
+			Assert.DoesNotContain("\"ov.\"", script);
+		}
+
 		[Theory]
 		[InlineData(".vbs")]
 		[InlineData(".pl")]

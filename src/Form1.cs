@@ -1484,16 +1484,6 @@ namespace script_wizard
 									"if ($bool_mod_found==1) {\r\n$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n$str_Data = '';\r\n"+
 									"$bool_mod_string_" + x.ToString()+ " .= " +
 									"$tmp_string . \"\\r\\n\";\r\n}\r\n";
-								if (sOverwrite.ToLower()=="true")
-								{
-									gMod = gMod + "if ($bool_mod_found==-1) {\r\n"+
-										"$tmp_string = $tmp_string . '$' . $str_subfield . '"+
-										subMod[2] + "';\r\n" +
-										"$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n" +
-										"$str_Data = '';\r\n" +
-										"$bool_mod_string_" + x.ToString()+ " .= $tmp_string . \"\\r\\n\";\r\n}\r\n";
-								}
-								gMod = gMod + "#Marked'\r\n}\r\n";
 							}
 							else
 							{
@@ -1527,18 +1517,18 @@ namespace script_wizard
 									"$tmp_string = join('$', @tmp_array);\r\n\r\n" +
 									"if ($bool_mod_found==1) {\r\n$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n$str_Data = '';\r\n" +
 									"$bool_mod_string_" + x.ToString()+ " .= $tmp_string . \"\\r\\n\";\r\n}\r\n";
-								if (sOverwrite.ToLower()=="true")
-								{
-									gMod = gMod + "if ($bool_mod_found==-1) {\r\n"+
-										"$tmp_string = $tmp_string . '$' . $str_subfield . '"+
-										subMod[2] + "';\r\n" +
-										"$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n" +
-										"$str_Data = '';\r\n" +
-										"$bool_mod_string_" + x.ToString()+ " .= $tmp_string . \"\\r\\n\";\r\n}\r\n";
-								}
-								gMod = gMod + "#Marked'\r\n}\r\n";
 
 							}
+							if (sOverwrite.ToLower()=="true")
+							{
+								gMod = gMod + "if ($bool_mod_found==-1) {\r\n"+
+									"$tmp_string = $tmp_string . '$' . $str_subfield . '"+
+									subMod[2] + "';\r\n" +
+									"$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n" +
+									"$str_Data = '';\r\n" +
+									"$bool_mod_string_" + x.ToString()+ " .= $tmp_string . \"\\r\\n\";\r\n}\r\n";
+							}
+							gMod = gMod + "#Marked'\r\n}\r\n";
 						}
 						else
 						{

@@ -944,10 +944,9 @@ namespace script_wizard
 			SD.Filter="VBscript .vbs|*.vbs|PERL Scripts .pl|*.pl|All Files *.*|*.*";
 			eScript type=eScript.vbscript;
 			SD.InitialDirectory=Application.StartupPath;
-			SD.ShowDialog();
 
-			// An empty file name ends the save with nothing written.
-			if (SD.FileName!="")
+			// A cancelled dialog or an empty file name ends the save with nothing written.
+			if (SD.ShowDialog()==DialogResult.OK && SD.FileName!="")
 			{
 				sFilename=SD.FileName;
 			}
@@ -1813,9 +1812,8 @@ namespace script_wizard
 			OD.DefaultExt=".vbs";
 			OD.Filter="VBscript .vbs|*.vbs|PERL Scripts .pl|*.pl|All Files *.*|*.*";
 			OD.InitialDirectory=Application.StartupPath;
-			OD.ShowDialog();
 
-			if (OD.FileName!="")
+			if (OD.ShowDialog()==DialogResult.OK && OD.FileName!="")
 			{
 				strFilename=OD.FileName;
 			}

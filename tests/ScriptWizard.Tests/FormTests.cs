@@ -51,7 +51,7 @@ namespace ScriptWizard.Tests
 			typeof(Form1).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, null });
 		}
 
-		/// <summary>Calls the handler while a timer clicks the named buttons of the dialogs it opens, in turn.</summary>
+		/// <summary>Calls the handler while a timer clicks the named buttons of the dialogs it opens, in turn, and closes any other.</summary>
 		protected void CallAnswering(string handler, params string[] buttons)
 		{
 			Queue<string> todo = new Queue<string>(buttons);
@@ -67,6 +67,12 @@ namespace ScriptWizard.Tests
 						shown.Add(string.Join("|", dialog.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(f => f.GetValue(dialog) as string)));
 						todo.Dequeue();
 						button.PerformClick();
+						break;
+					}
+					// A dialog that no listed button answers is closed, so the test fails instead of waiting.
+					if (todo.Count == 0 && dialog.Modal)
+					{
+						dialog.Close();
 						break;
 					}
 				}

@@ -166,6 +166,7 @@ namespace ScriptWizard.Tests
 			{
 				reopened.Get<OpenFileDialog>("OD").FileName = script;
 				reopened.CallAnswering("cmd_Open_Click", "Open");
+				reopened.CallAnswering("cmd_Open_Click", "Cancel");
 				foreach (string list in new[] { "lst_add_param", "lst_mod_param" })
 					Assert.Equal(Get<ListBox>(list).Items.Cast<object>(), reopened.Get<ListBox>(list).Items.Cast<object>());
 				Assert.All(Options, option => Assert.True(reopened.Get<CheckBox>(option).Checked));
@@ -173,13 +174,18 @@ namespace ScriptWizard.Tests
 		}
 
 		[Fact]
-		public void CancelledSaveWritesNoFile()
+		public void CancelledSaveWritesNoFileAndKeepsTheLastSavedOne()
 		{
 			AddDelete("lnk_add_LinkClicked", "500", "\\\\$aNote");
 			string[] before = Directory.GetFiles(Application.StartupPath);
 			CallAnswering("cmdsave_Click", "Cancel");
 			Assert.Equal("", Get<SaveFileDialog>("SD").FileName);
 			Assert.Equal(before, Directory.GetFiles(Application.StartupPath));
+			string script = Save(".pl");
+			string saved = File.ReadAllText(script);
+			AddDelete("lnk_add_LinkClicked", "590", "\\\\$aLocal");
+			CallAnswering("cmdsave_Click", "Cancel");
+			Assert.Equal(saved, File.ReadAllText(script));
 		}
 	}
 }

@@ -1057,11 +1057,24 @@ namespace script_wizard
 			MessageBox.Show("Script file has been generated successfully.","MarcEdit 5.0");
 		}
 
+		/// <summary>
+		/// Readies an entry's texts for the script's string literals: Perl's single quotes take \
+		/// and ' behind a backslash, VBScript doubles ".
+		/// </summary>
+		private string _quote(string sEntry, eScript type)
+		{
+			if (type==eScript.perl)
+			{
+				return sEntry.Replace("\\", "\\\\").Replace("'", "\\'");
+			}
+			return sEntry.Replace("\"", "\"\"");
+		}
+
 		private void _processAdd(ListBox s, eScript type)
 		{
 			for (int x=0; x < s.Items.Count;x++)
 			{
-				string[] StrArray=s.Items[x].ToString().Split(sDelimiter.ToCharArray());
+				string[] StrArray=_quote(s.Items[x].ToString(), type).Split(sDelimiter.ToCharArray());
 	
 				// A tab in the condition part marks a conditional entry. Its tab-split gives
 				// field, match kind and argument in that order.
@@ -1095,7 +1108,7 @@ namespace script_wizard
 									gVars = gVars + "my $bool_" + x.ToString() + "=-1;\r\n";
 
 									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String .= '"+
-										StrArray[2].Replace("\\", "\\\\") + "' . \"\\r\\n\";\r\n}\r\n"+
+										StrArray[2] + "' . \"\\r\\n\";\r\n}\r\n"+
 										"$bool_" + x.ToString()+"=-1;\r\n";
 									gMod = gMod + "if (substr($str_Data,0,4) eq '" + subArray[0] + "') {\r\n"+
 										"if (index($str_Data, '" + subArray[2] + "')>-1) {\r\n$bool_"+ x.ToString() +
@@ -1109,7 +1122,7 @@ namespace script_wizard
 								{
 									gMod = gMod + "if (substr($str_Data,0, 4) eq '" + subArray[0] + 
 										"'){\r\n$str_Pattern = '" + subArray[2] + 
-										"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n"+
+										"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ /$str_Pattern/i) {\r\n$bool_matches = 1;\r\n}\r\n"+
 										"#==========================================\r\n" +
 										"# If there is a match, we set a flag \r\n" +
 										"#==========================================\r\n"+
@@ -1120,11 +1133,11 @@ namespace script_wizard
 									gVars = gVars + "my $bool_" + x.ToString() + "=-1;\r\n";
 
 									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String .= '"+
-										StrArray[2].Replace("\\", "\\\\") + "' . \"\\r\\n\"\r\n}\r\n"+
+										StrArray[2] + "' . \"\\r\\n\"\r\n}\r\n"+
 										"$bool_" + x.ToString()+"=-1;\r\n";
 									gMod = gMod + "if (substr($str_Data,0, 4) eq '" + subArray[0] + 
 										"'){\r\n$str_Pattern = '" + subArray[2] + 
-										"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n"+
+										"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ /$str_Pattern/i) {\r\n$bool_matches = 1;\r\n}\r\n"+
 										"#==========================================\r\n" +
 										"# If there is a match, we set a flag \r\n" +
 										"#==========================================\r\n"+
@@ -1227,15 +1240,16 @@ namespace script_wizard
 						case eScript.perl:
 							if (StrArray[0].ToUpper()=="ADD")
 							{
-								gAddDel = gAddDel + "$Marc_String .= '" + StrArray[2].Replace("\\", "\\\\") +
+								gAddDel = gAddDel + "$Marc_String .= '" + StrArray[2] +
 									"' . \"\\r\\n\";\r\n";
 							}
 							else
 							{
-								// Only the first four characters, "=" plus the tag, are compared,
-								// so every occurrence of that tag is blanked.
+								// As in VBScript, only fields that hold the data after the
+								// indicators (offset 8) are blanked, and with no data every field
+								// with that tag. substr runs in the script, on the unescaped text.
 								gMod = gMod + "if (substr($str_Data,0,4) eq '" + 
-									StrArray[2].Substring(0,4) + "') {\r\n$str_Data = '';\r\n}\r\n\r\n";
+									StrArray[2].Substring(0,4) + "' && index($str_Data, substr('" + StrArray[2] + "', 8))>-1) {\r\n$str_Data = '';\r\n}\r\n\r\n";
 							}
 							break;
 
@@ -1282,7 +1296,7 @@ namespace script_wizard
 		{
 			for (int x=0; x < s.Items.Count;x++)
 			{
-				string[] StrArray=s.Items[x].ToString().Split(sDelimiter.ToCharArray());
+				string[] StrArray=_quote(s.Items[x].ToString(), type).Split(sDelimiter.ToCharArray());
 				string[] subArray;
 				string[] subMod;
 				string sOverwrite;
@@ -1476,8 +1490,8 @@ namespace script_wizard
 									"for (my $x = 0; $x <= $#tmp_array; $x++) {\r\n"+
 									"if (substr($tmp_array[$x], 0,1) eq $str_subfield) {\r\n" +
 									"if (index($tmp_array[$x], '" + subMod[1] +"')>-1) {\r\n"+
-									"$tmp_array[$x] =~ s/" + subMod[1] 	+ "/" +
-									subMod[2] + "/g;\r\n}\r\n\r\n" +
+									"$str_find = '" + subMod[1] + "';\r\n$str_replace = '" +
+									subMod[2] + "';\r\n$tmp_array[$x] =~ s/\\Q$str_find\\E/$str_replace/g;\r\n}\r\n\r\n" +
 									"$bool_mod_found = 1;\r\n}\r\n}\r\n" +
 									"$tmp_string = join('$', @tmp_array);\r\n\r\n" +
 									"if ($bool_mod_found==1) {\r\n$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n$str_Data = '';\r\n"+
@@ -1494,7 +1508,7 @@ namespace script_wizard
 								gMod = gMod + "if (substr($str_Data,0, 4) eq '" +
 									subArray[0] + "'){\r\n" +
 									"$str_Pattern = '" + subArray[2] +
-									"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ $str_Pattern) {\r\n$bool_matches = 1;\r\n}\r\n" +
+									"';\r\n$bool_matches = -1;\r\nif ($str_Data =~ /$str_Pattern/i) {\r\n$bool_matches = 1;\r\n}\r\n" +
 									"#==========================================\r\n" +
 									"# If there is a match, we set a flag \r\n" +
 									"#==========================================\r\n" +
@@ -1510,8 +1524,8 @@ namespace script_wizard
 									"for(my $x = 0; $x <= $#tmp_array; $x++) { \r\n" +
 									"if (substr($tmp_array[$x], 0,1) eq $str_subfield) {\r\n" +
 									"if (index($tmp_array[$x], '" + subMod[1] +"')>-1) {\r\n"+
-									"$tmp_array[$x] =~ s/" + subMod[1] 	+ "/" +
-									subMod[2] + "/g;\r\n}\r\n\r\n" +
+									"$str_find = '" + subMod[1] + "';\r\n$str_replace = '" +
+									subMod[2] + "';\r\n$tmp_array[$x] =~ s/\\Q$str_find\\E/$str_replace/g;\r\n}\r\n\r\n" +
 									"$bool_mod_found = 1;\r\n}\r\n}\r\n" +
 									"$tmp_string = join('$', @tmp_array);\r\n\r\n" +
 									"if ($bool_mod_found==1) {\r\n$bool_mod_orig_" + x.ToString() + " .= $str_Data . \"\\r\\n\";\r\n$str_Data = '';\r\n" +
@@ -1542,8 +1556,8 @@ namespace script_wizard
 								"if (substr($tmp_array[$x],0, 1) eq $str_subfield) {\r\n";
 							if (subMod[1].Trim().Length > 0 )
 							{
-								gMod = gMod + "if (index($tmp_array[$x], '"+ subMod[1]+"')>-1) {\r\n$tmp_array[$x] =~ s/" + subMod[1] 	+ "/" +
-									subMod[2] + "/g;\r\n}\r\n";
+								gMod = gMod + "if (index($tmp_array[$x], '"+ subMod[1]+"')>-1) {\r\n$str_find = '" + subMod[1] + "';\r\n$str_replace = '" +
+									subMod[2] + "';\r\n$tmp_array[$x] =~ s/\\Q$str_find\\E/$str_replace/g;\r\n}\r\n";
 							}
 							else
 							{

@@ -45,22 +45,22 @@ namespace ScriptWizard.Tests
 		[Fact]
 		public void SavedPerlScriptAddsAndDeletesFields()
 		{
-			AddDelete("lnk_add_LinkClicked", "600", "10$aSmith, John.");
-			AddDelete("lnk_delete_LinkClicked", "650", "  ");
+			AddDelete("lnk_add_LinkClicked", "600", "10$aO'Brien, John.");
+			AddDelete("lnk_delete_LinkClicked", "650", "\\0$aTopic");
 			string output = RunPerl(Save(".pl"),
-				"=LDR  00000nam  2200000 a 4500\n=245  10$aFirst\n=650  \\0$aTopic\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=245  10$aFirst\n=650  \\0$aTopic\n=650  \\0$aKept\n\n" +
 				"=LDR  00000nam  2200000 a 4500\n=245  10$aSecond\n");
 			Assert.Equal(
-				"=LDR  00000nam  2200000 a 4500\n=245  10$aFirst\n=600  10$aSmith, John.\n\n" +
-				"=LDR  00000nam  2200000 a 4500\n=245  10$aSecond\n=600  10$aSmith, John.\n\n", output);
+				"=LDR  00000nam  2200000 a 4500\n=245  10$aFirst\n=650  \\0$aKept\n=600  10$aO'Brien, John.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=245  10$aSecond\n=600  10$aO'Brien, John.\n\n", output);
 		}
 
 		void AddAndDeletePlainlyAndUnderConditions()
 		{
 			AddDelete("lnk_add_LinkClicked", "500", "\\\\$aNote");
 			AddDelete("lnk_delete_LinkClicked", "650", "  ");
-			AddDelete("lnk_add_LinkClicked", "590", "\\\\$aHas", "245", 0, "Perl");
-			AddDelete("lnk_add_LinkClicked", "591", "\\\\$aRegex", "100", 1, "^=100.*Smith");
+			AddDelete("lnk_add_LinkClicked", "590", "\\\\$aHas \"quotes\"", "245", 0, "Perl");
+			AddDelete("lnk_add_LinkClicked", "591", "\\\\$aRegex", "100", 1, "^=100.*smith");
 			AddDelete("lnk_delete_LinkClicked", "856", "  ", "856", 0, "old.example");
 			AddDelete("lnk_delete_LinkClicked", "520", "  ", "520", 1, "[Ss]poiler");
 		}
@@ -73,7 +73,7 @@ namespace ScriptWizard.Tests
 				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl$bguide.\n=520  \\\\$aSpoiler.\n=650  \\0$aTopic\n=856  40$uhttp://old.example/\n\n" +
 				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=520  \\\\$aSummary.\n=856  40$uhttp://new.example/\n");
 			Assert.Equal(
-				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl$bguide.\n=500  \\\\$aNote\n=590  \\\\$aHas\n=591  \\\\$aRegex\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl$bguide.\n=500  \\\\$aNote\n=590  \\\\$aHas \"quotes\"\n=591  \\\\$aRegex\n\n" +
 				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=520  \\\\$aSummary.\n=856  40$uhttp://new.example/\n=500  \\\\$aNote\n\n", output);
 		}
 
@@ -84,6 +84,7 @@ namespace ScriptWizard.Tests
 			string script = File.ReadAllText(Save(".vbs"));
 			Assert.Contains("If Left(str_Data,4)=\"=856\" then\r\nif instr(str_Data, \"old.example\")<>0 then\r\nstr_Data = \"\"", script);
 			Assert.Contains("If Left(str_Data, 4)=\"=520\" then", script);
+			Assert.Contains("Marc_String = Marc_String & \"=590  \\\\$aHas \"\"quotes\"\"\" + vbcrlf", script);
 			Assert.Contains("bool_matches = True\r\nExit For\r\nNext \r\n", script);
 			Assert.DoesNotContain("bool_match=", script);
 			Assert.Equal(2, Regex.Matches(script, "if bool_matches=true then").Count);
@@ -91,9 +92,9 @@ namespace ScriptWizard.Tests
 
 		void ApplyPlainlyAndUnderConditions()
 		{
-			Apply("260b", "Pub", "Press", false);
-			Apply("500a", "Draft", "Final", true, "245", 0, "Perl");
-			Apply("300a", "pages", "leaves", false, "100", 1, "Smith");
+			Apply("260b", "[s.n.]", "Smith's", false);
+			Apply("500a", "Draft", "\"Final\"", true, "245", 0, "Perl");
+			Apply("300a", "pages", "leaves", false, "100", 1, "smith");
 		}
 
 		[Fact]
@@ -101,13 +102,13 @@ namespace ScriptWizard.Tests
 		{
 			ApplyPlainlyAndUnderConditions();
 			string output = RunPerl(Save(".pl"),
-				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl guide.\n=260  \\\\$aBoston :$bPub Co.\n=300  \\\\$a200 pages.\n=500  \\\\$aDraft copy.\n=500  \\\\$aSecond Draft.\n\n" +
-				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=260  \\\\$aParis :$bPub Co.\n=300  \\\\$a90 pages.\n=500  \\\\$aDraft copy.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl guide.\n=260  \\\\$aBoston :$b[s.n.],\n=300  \\\\$a200 pages.\n=500  \\\\$aDraft copy.\n=500  \\\\$aSecond Draft.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=260  \\\\$aParis :$b[s.n.],\n=300  \\\\$a90 pages.\n=500  \\\\$aDraft copy.\n\n" +
 				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Cy.\n=245  10$aPerl again.\n=500  \\\\$5DLC\n");
 			Assert.Equal(
-				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl guide.\n=260  \\\\$aBoston :$bPress Co.\n=500  \\\\$aFinal copy.\n=500  \\\\$aSecond Final.\n=300  \\\\$a200 leaves.\n\n" +
-				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=260  \\\\$aParis :$bPress Co.\n=500  \\\\$aDraft copy.\n=300  \\\\$a90 pages.\n\n" +
-				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Cy.\n=245  10$aPerl again.\n=500  \\\\$5DLC$aFinal\n\n", output);
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Ann.\n=245  10$aPerl guide.\n=260  \\\\$aBoston :$bSmith's,\n=500  \\\\$a\"Final\" copy.\n=500  \\\\$aSecond \"Final\".\n=300  \\\\$a200 leaves.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aJones, Bo.\n=245  10$aOther.\n=260  \\\\$aParis :$bSmith's,\n=500  \\\\$aDraft copy.\n=300  \\\\$a90 pages.\n\n" +
+				"=LDR  00000nam  2200000 a 4500\n=100  1\\$aSmith, Cy.\n=245  10$aPerl again.\n=500  \\\\$5DLC$a\"Final\"\n\n", output);
 		}
 
 		[Fact]
@@ -117,6 +118,7 @@ namespace ScriptWizard.Tests
 			string script = File.ReadAllText(Save(".vbs"));
 			Assert.Contains("if left(str_Data, 4) = \"=300\" then", script);
 			Assert.Contains("if bool_matches=true then\r\nbool_mod_2=true", script);
+			Assert.Contains("Replace(tmp_array(x), \"Draft\",\"\"\"Final\"\"\")", script);
 			Assert.DoesNotContain("bool_match=", script);
 			foreach (string n in new[] { "1", "2" })
 			{

@@ -1080,8 +1080,7 @@ namespace script_wizard
 				// field, match kind and argument in that order.
 				if (StrArray[1].IndexOf("\t")>-1)
 				{
-					string[] subArray=new string[4];
-					subArray=StrArray[1].Split("\t".ToCharArray());
+					string[] subArray=StrArray[1].Split("\t".ToCharArray());
 
 					switch(type)
 					{

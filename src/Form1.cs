@@ -18,7 +18,7 @@ namespace script_wizard
 		private System.Windows.Forms.TabPage tabPage2;
 		private System.Windows.Forms.TabPage tabPage3;
 		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.ListBox txt_add_has;
+		private System.Windows.Forms.ListBox lst_add_cond;
 		private System.Windows.Forms.TextBox txt_add_arg;
 		private System.Windows.Forms.CheckBox ck_add_cond;
 		private System.Windows.Forms.Label label2;
@@ -44,11 +44,11 @@ namespace script_wizard
 		private System.Windows.Forms.Label label14;
 		private System.Windows.Forms.Label label15;
 		private System.Windows.Forms.CheckBox ck_mod_cond;
-		private System.Windows.Forms.TextBox txt_mod_find;
+		private System.Windows.Forms.TextBox txt_mod_arg;
 		private System.Windows.Forms.ListBox lst_mod_cond;
 		private System.Windows.Forms.LinkLabel lnk_apply;
-		private System.Windows.Forms.ComboBox cmd_mod_field_1;
-		private System.Windows.Forms.TextBox txt_mod_find_1;
+		private System.Windows.Forms.ComboBox cmd_mod_field;
+		private System.Windows.Forms.TextBox txt_mod_find;
 		private System.Windows.Forms.TextBox txt_mod_subfield;
 		private System.Windows.Forms.TextBox txt_mod_replace;
 		private System.Windows.Forms.CheckBox ck_mod_subfield;
@@ -136,7 +136,7 @@ namespace script_wizard
             this.label2 = new System.Windows.Forms.Label();
             this.ck_add_cond = new System.Windows.Forms.CheckBox();
             this.txt_add_arg = new System.Windows.Forms.TextBox();
-            this.txt_add_has = new System.Windows.Forms.ListBox();
+            this.lst_add_cond = new System.Windows.Forms.ListBox();
             this.label1 = new System.Windows.Forms.Label();
             this.tabPage2 = new System.Windows.Forms.TabPage();
             this.cmd_mod_field_con = new System.Windows.Forms.ComboBox();
@@ -146,15 +146,15 @@ namespace script_wizard
             this.txt_mod_replace = new System.Windows.Forms.TextBox();
             this.label12 = new System.Windows.Forms.Label();
             this.lnk_apply = new System.Windows.Forms.LinkLabel();
-            this.cmd_mod_field_1 = new System.Windows.Forms.ComboBox();
-            this.txt_mod_find_1 = new System.Windows.Forms.TextBox();
+            this.cmd_mod_field = new System.Windows.Forms.ComboBox();
+            this.txt_mod_find = new System.Windows.Forms.TextBox();
             this.txt_mod_subfield = new System.Windows.Forms.TextBox();
             this.label9 = new System.Windows.Forms.Label();
             this.label10 = new System.Windows.Forms.Label();
             this.label11 = new System.Windows.Forms.Label();
             this.label7 = new System.Windows.Forms.Label();
             this.ck_mod_cond = new System.Windows.Forms.CheckBox();
-            this.txt_mod_find = new System.Windows.Forms.TextBox();
+            this.txt_mod_arg = new System.Windows.Forms.TextBox();
             this.lst_mod_cond = new System.Windows.Forms.ListBox();
             this.label8 = new System.Windows.Forms.Label();
             this.tabPage3 = new System.Windows.Forms.TabPage();
@@ -208,7 +208,7 @@ namespace script_wizard
             this.tabPage1.Controls.Add(this.label2);
             this.tabPage1.Controls.Add(this.ck_add_cond);
             this.tabPage1.Controls.Add(this.txt_add_arg);
-            this.tabPage1.Controls.Add(this.txt_add_has);
+            this.tabPage1.Controls.Add(this.lst_add_cond);
             this.tabPage1.Controls.Add(this.label1);
             this.tabPage1.Location = new System.Drawing.Point(4, 30);
             this.tabPage1.Name = "tabPage1";
@@ -365,18 +365,18 @@ namespace script_wizard
             this.txt_add_arg.Size = new System.Drawing.Size(208, 25);
             this.txt_add_arg.TabIndex = 7;
             // 
-            // txt_add_has
+            // lst_add_cond
             // 
-            this.txt_add_has.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.txt_add_has.Enabled = false;
-            this.txt_add_has.ItemHeight = 18;
-            this.txt_add_has.Items.AddRange(new object[] {
+            this.lst_add_cond.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.lst_add_cond.Enabled = false;
+            this.lst_add_cond.ItemHeight = 18;
+            this.lst_add_cond.Items.AddRange(new object[] {
             "HAS",
             "REGEX"});
-            this.txt_add_has.Location = new System.Drawing.Point(96, 16);
-            this.txt_add_has.Name = "txt_add_has";
-            this.txt_add_has.Size = new System.Drawing.Size(72, 20);
-            this.txt_add_has.TabIndex = 6;
+            this.lst_add_cond.Location = new System.Drawing.Point(96, 16);
+            this.lst_add_cond.Name = "lst_add_cond";
+            this.lst_add_cond.Size = new System.Drawing.Size(72, 20);
+            this.lst_add_cond.TabIndex = 6;
             // 
             // label1
             // 
@@ -397,15 +397,15 @@ namespace script_wizard
             this.tabPage2.Controls.Add(this.txt_mod_replace);
             this.tabPage2.Controls.Add(this.label12);
             this.tabPage2.Controls.Add(this.lnk_apply);
-            this.tabPage2.Controls.Add(this.cmd_mod_field_1);
-            this.tabPage2.Controls.Add(this.txt_mod_find_1);
+            this.tabPage2.Controls.Add(this.cmd_mod_field);
+            this.tabPage2.Controls.Add(this.txt_mod_find);
             this.tabPage2.Controls.Add(this.txt_mod_subfield);
             this.tabPage2.Controls.Add(this.label9);
             this.tabPage2.Controls.Add(this.label10);
             this.tabPage2.Controls.Add(this.label11);
             this.tabPage2.Controls.Add(this.label7);
             this.tabPage2.Controls.Add(this.ck_mod_cond);
-            this.tabPage2.Controls.Add(this.txt_mod_find);
+            this.tabPage2.Controls.Add(this.txt_mod_arg);
             this.tabPage2.Controls.Add(this.lst_mod_cond);
             this.tabPage2.Controls.Add(this.label8);
             this.tabPage2.Location = new System.Drawing.Point(4, 30);
@@ -480,21 +480,21 @@ namespace script_wizard
             this.lnk_apply.Text = "Apply";
             this.lnk_apply.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.lnk_apply_LinkClicked);
             // 
-            // cmd_mod_field_1
+            // cmd_mod_field
             // 
-            this.cmd_mod_field_1.Location = new System.Drawing.Point(16, 128);
-            this.cmd_mod_field_1.Name = "cmd_mod_field_1";
-            this.cmd_mod_field_1.Size = new System.Drawing.Size(56, 26);
-            this.cmd_mod_field_1.TabIndex = 8;
+            this.cmd_mod_field.Location = new System.Drawing.Point(16, 128);
+            this.cmd_mod_field.Name = "cmd_mod_field";
+            this.cmd_mod_field.Size = new System.Drawing.Size(56, 26);
+            this.cmd_mod_field.TabIndex = 8;
             // 
-            // txt_mod_find_1
+            // txt_mod_find
             // 
-            this.txt_mod_find_1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.txt_mod_find_1.Location = new System.Drawing.Point(184, 128);
-            this.txt_mod_find_1.MaxLength = 10000;
-            this.txt_mod_find_1.Name = "txt_mod_find_1";
-            this.txt_mod_find_1.Size = new System.Drawing.Size(200, 25);
-            this.txt_mod_find_1.TabIndex = 10;
+            this.txt_mod_find.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.txt_mod_find.Location = new System.Drawing.Point(184, 128);
+            this.txt_mod_find.MaxLength = 10000;
+            this.txt_mod_find.Name = "txt_mod_find";
+            this.txt_mod_find.Size = new System.Drawing.Size(200, 25);
+            this.txt_mod_find.TabIndex = 10;
             // 
             // txt_mod_subfield
             // 
@@ -557,15 +557,15 @@ namespace script_wizard
             this.ck_mod_cond.Text = "Use conditional";
             this.ck_mod_cond.CheckedChanged += new System.EventHandler(this.ck_mod_cond_CheckedChanged);
             // 
-            // txt_mod_find
+            // txt_mod_arg
             // 
-            this.txt_mod_find.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.txt_mod_find.Enabled = false;
-            this.txt_mod_find.Location = new System.Drawing.Point(184, 16);
-            this.txt_mod_find.MaxLength = 10000;
-            this.txt_mod_find.Name = "txt_mod_find";
-            this.txt_mod_find.Size = new System.Drawing.Size(208, 25);
-            this.txt_mod_find.TabIndex = 15;
+            this.txt_mod_arg.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.txt_mod_arg.Enabled = false;
+            this.txt_mod_arg.Location = new System.Drawing.Point(184, 16);
+            this.txt_mod_arg.MaxLength = 10000;
+            this.txt_mod_arg.Name = "txt_mod_arg";
+            this.txt_mod_arg.Size = new System.Drawing.Size(208, 25);
+            this.txt_mod_arg.TabIndex = 15;
             // 
             // lst_mod_cond
             // 
@@ -757,14 +757,14 @@ namespace script_wizard
 		{
 			if (ck_add_cond.Checked==true)
 			{
-				txt_add_has.Enabled=true;
+				lst_add_cond.Enabled=true;
 				cmd_add_field_con.Enabled=true;
 				txt_add_arg.Enabled=true;
 
 			}
 			else
 			{
-				txt_add_has.Enabled=false;
+				lst_add_cond.Enabled=false;
 				cmd_add_field_con.Enabled=false;
 				txt_add_arg.Enabled=false;
 			}
@@ -779,13 +779,13 @@ namespace script_wizard
 			if (ck_mod_cond.Checked==true)
 			{
 				cmd_mod_field_con.Enabled=true;
-				txt_mod_find.Enabled=true;
+				txt_mod_arg.Enabled=true;
 				lst_mod_cond.Enabled=true;
 			}
 			else 
 			{
 				cmd_mod_field_con.Enabled=false;
-				txt_mod_find.Enabled=false;
+				txt_mod_arg.Enabled=false;
 				lst_mod_cond.Enabled=false;
 			}
 		}
@@ -810,7 +810,7 @@ namespace script_wizard
 					// The condition part is field, tab, match kind, tab, argument. The match kind
 					// is the list's SelectedIndex: 0 for HAS, 1 for REGEX, -1 if nothing is
 					// selected.
-					sData="DEL" + sDelimiter + "=" + cmd_add_field_con.Text + "\t" + txt_add_has.SelectedIndex + 
+					sData="DEL" + sDelimiter + "=" + cmd_add_field_con.Text + "\t" + lst_add_cond.SelectedIndex + 
 						"\t" + txt_add_arg.Text + sDelimiter + "=" + cmd_add_field.Text +
 						"  " + txt_add_ind.Text + txt_add_data.Text;
 					lst_add_param.Items.Add(sData);
@@ -858,12 +858,12 @@ namespace script_wizard
 			}
 			StrArray[0] = "LDR";
 			cmd_add_field.Items.AddRange(StrArray);
-			cmd_mod_field_1.Items.AddRange(StrArray);
+			cmd_mod_field.Items.AddRange(StrArray);
 			cmd_add_field_con.Items.AddRange(StrArray);
 			cmd_mod_field_con.Items.AddRange(StrArray);
 			// The match kind defaults to HAS, so a conditional entry records 0 unless REGEX is
 			// picked.
-			txt_add_has.SelectedIndex=0;
+			lst_add_cond.SelectedIndex=0;
 			lst_mod_cond.SelectedIndex=0;
 		}
 
@@ -881,7 +881,7 @@ namespace script_wizard
 				else
 				{
 					sData="ADD" + sDelimiter + "=" + cmd_add_field_con.Text + "\t" + 
-						txt_add_has.SelectedIndex +	"\t" + txt_add_arg.Text + sDelimiter + "=" + 
+						lst_add_cond.SelectedIndex +	"\t" + txt_add_arg.Text + sDelimiter + "=" + 
 						cmd_add_field.Text + "  " + txt_add_ind.Text + txt_add_data.Text;
 
 					lst_add_param.Items.Add(sData);
@@ -890,7 +890,7 @@ namespace script_wizard
 				// box loses its default as well.
 				cmd_add_field.Text="";
 				cmd_add_field_con.Text="";
-				txt_add_has.Text="";
+				lst_add_cond.Text="";
 				txt_add_arg.Text="";
 				txt_add_ind.Text="";
 				txt_add_data.Text="";
@@ -908,14 +908,14 @@ namespace script_wizard
 				if (ck_mod_cond.Checked==true)
 				{
 					sData = "MOD" + sDelimiter + cmd_mod_field_con.Text + "\t" + lst_mod_cond.SelectedIndex +
-						"\t" + txt_mod_find.Text + sDelimiter + "=" + cmd_mod_field_1.Text + 
-						txt_mod_subfield.Text + "\t" + txt_mod_find_1.Text + "\t" + txt_mod_replace.Text + 
+						"\t" + txt_mod_arg.Text + sDelimiter + "=" + cmd_mod_field.Text + 
+						txt_mod_subfield.Text + "\t" + txt_mod_find.Text + "\t" + txt_mod_replace.Text + 
 						sDelimiter + ck_mod_subfield.Checked;
 				}
 				else
 				{
-					sData = "MOD" + sDelimiter + sDelimiter + "=" + cmd_mod_field_1.Text + 
-						txt_mod_subfield.Text + "\t" + txt_mod_find_1.Text + "\t" + txt_mod_replace.Text + 
+					sData = "MOD" + sDelimiter + sDelimiter + "=" + cmd_mod_field.Text + 
+						txt_mod_subfield.Text + "\t" + txt_mod_find.Text + "\t" + txt_mod_replace.Text + 
 						sDelimiter + ck_mod_subfield.Checked;
 
 				}

@@ -110,7 +110,7 @@ namespace ScriptWizard.Tests
 			if (conField != null)
 			{
 				Get<ComboBox>("cmd_add_field_con").Text = conField;
-				Get<ListBox>("txt_add_has").SelectedIndex = kind;
+				Get<ListBox>("lst_add_cond").SelectedIndex = kind;
 				Get<TextBox>("txt_add_arg").Text = arg;
 			}
 			Call(handler);
@@ -120,16 +120,16 @@ namespace ScriptWizard.Tests
 		protected void Apply(string field, string find, string replace, bool addSubfield, string conField = null, int kind = 0, string arg = null)
 		{
 			Get<CheckBox>("ck_mod_cond").Checked = conField != null;
-			Get<ComboBox>("cmd_mod_field_1").Text = field.Substring(0, 3);
+			Get<ComboBox>("cmd_mod_field").Text = field.Substring(0, 3);
 			Get<TextBox>("txt_mod_subfield").Text = field.Substring(3);
-			Get<TextBox>("txt_mod_find_1").Text = find;
+			Get<TextBox>("txt_mod_find").Text = find;
 			Get<TextBox>("txt_mod_replace").Text = replace;
 			Get<CheckBox>("ck_mod_subfield").Checked = addSubfield;
 			if (conField != null)
 			{
 				Get<ComboBox>("cmd_mod_field_con").Text = conField;
 				Get<ListBox>("lst_mod_cond").SelectedIndex = kind;
-				Get<TextBox>("txt_mod_find").Text = arg;
+				Get<TextBox>("txt_mod_arg").Text = arg;
 			}
 			Call("lnk_apply_LinkClicked");
 		}
@@ -176,20 +176,20 @@ namespace ScriptWizard.Tests
 			Assert.Equal("Save Script File", tip.GetToolTip(Get<PictureBox>("cmdsave")));
 			Assert.Equal("Close Window", tip.GetToolTip(Get<PictureBox>("cmdClose")));
 			Assert.NotNull(Get<PictureBox>("cmdClose").Image);
-			foreach (string name in new[] { "cmd_add_field", "cmd_mod_field_1", "cmd_add_field_con", "cmd_mod_field_con" })
+			foreach (string name in new[] { "cmd_add_field", "cmd_mod_field", "cmd_add_field_con", "cmd_mod_field_con" })
 			{
 				ComboBox fields = Get<ComboBox>(name);
 				Assert.Equal(1000, fields.Items.Count);
 				Assert.Equal("LDR 001 999", fields.Items[0] + " " + fields.Items[1] + " " + fields.Items[999]);
 			}
-			Assert.Equal("HAS", Get<ListBox>("txt_add_has").SelectedItem);
+			Assert.Equal("HAS", Get<ListBox>("lst_add_cond").SelectedItem);
 			Assert.Equal("HAS", Get<ListBox>("lst_mod_cond").SelectedItem);
 		}
 
 		[Fact]
 		public void UseConditionalEnablesTheConditionInputs()
 		{
-			foreach (string[] tab in new[] { new[] { "ck_add_cond", "txt_add_arg" }, new[] { "ck_mod_cond", "txt_mod_find" } })
+			foreach (string[] tab in new[] { new[] { "ck_add_cond", "txt_add_arg" }, new[] { "ck_mod_cond", "txt_mod_arg" } })
 			{
 				Get<CheckBox>(tab[0]).Checked = true;
 				Assert.True(Get<Control>(tab[1]).Enabled);

@@ -76,8 +76,8 @@ namespace script_wizard
 		public Form1()
 		{
 			// Every parameter entry is split on this single character, so an entry reads by
-			// position: 0 the verb, 1 the condition (empty when unconditional), 2 the field text,
-			// 3 (modify only) the add-subfield flag.
+			// position, as ePos names them: 0 the verb, 1 the condition (empty when
+			// unconditional), 2 the field text, 3 (modify only) the add-subfield flag.
 			sDelimiter = ((char)0x255).ToString();
 			// Marker put in front of each saved-settings line. On save it becomes the script's
 			// comment character (' for VBScript, # for Perl), so the settings travel inside the
@@ -1078,9 +1078,9 @@ namespace script_wizard
 	
 				// A tab in the condition part marks a conditional entry. Its tab-split gives
 				// field, match kind and argument in that order.
-				if (StrArray[1].IndexOf("\t")>-1)
+				if (StrArray[(int)ePos.enumCond].IndexOf("\t")>-1)
 				{
-					string[] subArray=StrArray[1].Split("\t".ToCharArray());
+					string[] subArray=StrArray[(int)ePos.enumCond].Split("\t".ToCharArray());
 
 					switch(type)
 					{
@@ -1091,7 +1091,7 @@ namespace script_wizard
 								//this is checking to see if there is a comparative value -- if
 								//so, this will be the code at processing
 							{
-								if (StrArray[0].ToUpper()=="DEL" )
+								if (StrArray[(int)ePos.enumMod].ToUpper()=="DEL" )
 								{
 									gMod = gMod + "if (substr($str_Data, 0, 4) eq '" + subArray[0] + "') {\r\n"+
 									"if (index($str_Data, '" + subArray[2] + "')>-1) {\r\n"+
@@ -1107,7 +1107,7 @@ namespace script_wizard
 									gVars = gVars + "my $bool_" + x.ToString() + "=-1;\r\n";
 
 									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String .= '"+
-										StrArray[2] + "' . \"\\r\\n\";\r\n}\r\n"+
+										StrArray[(int)ePos.enumVal] + "' . \"\\r\\n\";\r\n}\r\n"+
 										"$bool_" + x.ToString()+"=-1;\r\n";
 									gMod = gMod + "if (substr($str_Data,0,4) eq '" + subArray[0] + "') {\r\n"+
 										"if (index($str_Data, '" + subArray[2] + "')>-1) {\r\n$bool_"+ x.ToString() +
@@ -1117,7 +1117,7 @@ namespace script_wizard
 							}
 							else
 							{
-								if (StrArray[0].ToUpper()=="DEL" )
+								if (StrArray[(int)ePos.enumMod].ToUpper()=="DEL" )
 								{
 									gMod = gMod + "if (substr($str_Data,0, 4) eq '" + subArray[0] + 
 										"'){\r\n$str_Pattern = '" + subArray[2] + 
@@ -1132,7 +1132,7 @@ namespace script_wizard
 									gVars = gVars + "my $bool_" + x.ToString() + "=-1;\r\n";
 
 									gAddDel = gAddDel + "if ($bool_" + x.ToString()+"==1) {\r\n$Marc_String .= '"+
-										StrArray[2] + "' . \"\\r\\n\"\r\n}\r\n"+
+										StrArray[(int)ePos.enumVal] + "' . \"\\r\\n\"\r\n}\r\n"+
 										"$bool_" + x.ToString()+"=-1;\r\n";
 									gMod = gMod + "if (substr($str_Data,0, 4) eq '" + subArray[0] + 
 										"'){\r\n$str_Pattern = '" + subArray[2] + 
@@ -1152,7 +1152,7 @@ namespace script_wizard
 								//this is checking to see if there is a comparative value -- if
 								//so, this will be the code at processing
 							{
-								if (StrArray[0].ToUpper()=="DEL" )
+								if (StrArray[(int)ePos.enumMod].ToUpper()=="DEL" )
 								{
 									gMod = gMod + "If Left(str_Data,4)=\"" + subArray[0] + "\" then\r\n"+
 										"if instr(str_Data, \"" + subArray[2] + "\")<>0 then\r\n"+
@@ -1166,7 +1166,7 @@ namespace script_wizard
 
 									gAddDel = gAddDel + "If bool_" + x.ToString()+"=true then\r\n"+
 										"Marc_String = Marc_String & \""+
-										StrArray[2] + "\" + vbcrlf\r\nend if\r\n"+
+										StrArray[(int)ePos.enumVal] + "\" + vbcrlf\r\nend if\r\n"+
 										"bool_" + x.ToString()+"=false\r\n";
 									gMod = gMod + "If Left(str_Data,4)=\"" + subArray[0] + 
 										"\" then\r\n"+
@@ -1176,7 +1176,7 @@ namespace script_wizard
 							}
 							else
 							{
-								if (StrArray[0].ToUpper()=="DEL" )
+								if (StrArray[(int)ePos.enumMod].ToUpper()=="DEL" )
 								{
 									gMod = gMod + "If Left(str_Data, 4)=\"" + 
 										subArray[0] + "\" then\r\n" +
@@ -1203,7 +1203,7 @@ namespace script_wizard
 
 									gAddDel = gAddDel + "If bool_" + x.ToString()+"=true then\r\n"+
 										"Marc_String = Marc_String & \""+
-										StrArray[2] + "\" + vbcrlf\r\nend if\r\n"+
+										StrArray[(int)ePos.enumVal] + "\" + vbcrlf\r\nend if\r\n"+
 										"bool_" + x.ToString()+"=false\r\n";
 									gMod = gMod + "If Left(str_Data, 4)=\"" + 
 										subArray[0] + "\" then\r\n" +
@@ -1237,9 +1237,9 @@ namespace script_wizard
 					switch(type) 
 					{
 						case eScript.perl:
-							if (StrArray[0].ToUpper()=="ADD")
+							if (StrArray[(int)ePos.enumMod].ToUpper()=="ADD")
 							{
-								gAddDel = gAddDel + "$Marc_String .= '" + StrArray[2] +
+								gAddDel = gAddDel + "$Marc_String .= '" + StrArray[(int)ePos.enumVal] +
 									"' . \"\\r\\n\";\r\n";
 							}
 							else
@@ -1248,27 +1248,27 @@ namespace script_wizard
 								// indicators (offset 8) are blanked, and with no data every field
 								// with that tag. substr runs in the script, on the unescaped text.
 								gMod = gMod + "if (substr($str_Data,0,4) eq '" + 
-									StrArray[2].Substring(0,4) + "' && index($str_Data, substr('" + StrArray[2] + "', 8))>-1) {\r\n$str_Data = '';\r\n}\r\n\r\n";
+									StrArray[(int)ePos.enumVal].Substring(0,4) + "' && index($str_Data, substr('" + StrArray[(int)ePos.enumVal] + "', 8))>-1) {\r\n$str_Data = '';\r\n}\r\n\r\n";
 							}
 							break;
 
 						case eScript.vbscript:
 						{
-							if (StrArray[0].ToUpper() == "ADD")
+							if (StrArray[(int)ePos.enumMod].ToUpper() == "ADD")
 							{
 								gAddDel = gAddDel + "Marc_String = Marc_string + \"" +
-									StrArray[2] + "\" & vbcrlf\r\n";
+									StrArray[(int)ePos.enumVal] + "\" & vbcrlf\r\n";
 							}
 							else
 							{
-								gMod = gMod + "if Left(str_Data,4) =\"" +StrArray[2].Substring(0,4) + "\" then\r\n";
+								gMod = gMod + "if Left(str_Data,4) =\"" +StrArray[(int)ePos.enumVal].Substring(0,4) + "\" then\r\n";
 								// Offset 8 skips "=245  \\" (4 for '=' and tag, 2 spaces, 2
 								// indicators), so only the data after the indicators is searched
 								// for. With 8 or fewer characters every field with that tag is
 								// blanked.
-								if (StrArray[2].Length>8) 
+								if (StrArray[(int)ePos.enumVal].Length>8) 
 								{
-									gMod = gMod + "if Instr(str_Data, \"" + StrArray[2].Substring(8) +
+									gMod = gMod + "if Instr(str_Data, \"" + StrArray[(int)ePos.enumVal].Substring(8) +
 										"\") > 0 then\r\n";
 									gMod = gMod + "str_Data = \"\"\r\n";
 									gMod = gMod + "end if\r\n";
@@ -1305,11 +1305,11 @@ namespace script_wizard
 					case eScript.vbscript:
 						// A tab in part 1 marks a conditional modify entry, as in _processAdd.
 						// Part 3 holds the add-subfield flag.
-						if (StrArray[1].IndexOf("\t")>-1)
+						if (StrArray[(int)ePos.enumCond].IndexOf("\t")>-1)
 						{
-							subArray=StrArray[1].Split("\t".ToCharArray());
-							subMod=StrArray[2].Split("\t".ToCharArray());
-							sOverwrite=StrArray[3];
+							subArray=StrArray[(int)ePos.enumCond].Split("\t".ToCharArray());
+							subMod=StrArray[(int)ePos.enumVal].Split("\t".ToCharArray());
+							sOverwrite=StrArray[(int)ePos.enumPresent];
 							// Left(str_Data, 4) includes the leading "=", so the condition field
 							// is brought to that form before it goes into the comparison.
 							if (subArray[0].StartsWith("=")==false)
@@ -1419,8 +1419,8 @@ namespace script_wizard
 						}
 						else
 						{
-							subMod=StrArray[2].Split("\t".ToCharArray());
-							sOverwrite=StrArray[3];
+							subMod=StrArray[(int)ePos.enumVal].Split("\t".ToCharArray());
+							sOverwrite=StrArray[(int)ePos.enumPresent];
 							gMod = gMod + "str_subfield = Mid(\"" + subMod[0] + "\",5,1)\r\n"+
 								"bool_mod_found = false \r\n" +
 								"if left(str_Data, 4) = \"" + subMod[0].Substring(0,4) + "\" then\r\n"+
@@ -1454,11 +1454,11 @@ namespace script_wizard
 						}
 							break;
 					case eScript.perl:
-						if (StrArray[1].IndexOf("\t")>-1)
+						if (StrArray[(int)ePos.enumCond].IndexOf("\t")>-1)
 						{
-							subArray=StrArray[1].Split("\t".ToCharArray());
-							subMod=StrArray[2].Split("\t".ToCharArray());
-							sOverwrite=StrArray[3];
+							subArray=StrArray[(int)ePos.enumCond].Split("\t".ToCharArray());
+							subMod=StrArray[(int)ePos.enumVal].Split("\t".ToCharArray());
+							sOverwrite=StrArray[(int)ePos.enumPresent];
 							if (subArray[0].StartsWith("=")==false)
 							{
 								subArray[0]="=" + subArray[0];
@@ -1544,8 +1544,8 @@ namespace script_wizard
 						}
 						else
 						{
-							subMod=StrArray[2].Split("\t".ToCharArray());
-							sOverwrite=StrArray[3];
+							subMod=StrArray[(int)ePos.enumVal].Split("\t".ToCharArray());
+							sOverwrite=StrArray[(int)ePos.enumPresent];
 							// substr with offset 0 and length 4 yields "=245" from "=245a".
 							gMod = gMod + "$str_subfield = substr('" + subMod[0] + "',4,1);\r\n" +
 								"$bool_mod_found = -1; \r\n"+

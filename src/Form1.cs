@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.IO.Compression;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
